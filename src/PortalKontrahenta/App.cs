@@ -30,7 +30,7 @@ namespace PortalKontrahenta
                         }
                         else
                         {
-                            notAuthorized.AddMarkupContent(11, "<p>Brak dost�pu</p>");
+                            notAuthorized.AddMarkupContent(11, "<p>Brak dostępu</p>");
                         }
                     }));
                     found.CloseComponent();

@@ -140,6 +140,11 @@ namespace PortalKontrahenta.Pages
                     else
                         NavManager.NavigateTo(NavManager.BaseUri, false);
                 }
+                else if (NavManager.Uri.Contains("logout"))
+                {
+                    LogoutInfoMessage = "Poprawnie wylogowano";
+                    NavManager.NavigateTo("login", false);
+                }
             }
 
             if (!string.IsNullOrWhiteSpace(PasswordResetToken))

@@ -1,0 +1,9 @@
+namespace PortalKontrahenta.Pages
+{
+    public enum LoginPageMode
+    {
+        Login,
+        PasswordResetRequest,
+        PasswordResetValidate
+    }
+}

@@ -1,0 +1,7 @@
+namespace PortalKontrahentaShared.RequestModel
+{
+    public class PasswordResetRequest
+    {
+        public string Username { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace PortalKontrahentaShared.RequestModel
+{
+    public class TokenResetRequest
+    {
+        public string PasswordToken { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace PortalKontrahentaShared.ResponseModel
+{
+    public class AuthorizeResponse
+    {
+        public string BearerToken { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace PortalKontrahentaShared.ResponseModel
+{
+    public class InvoiceResponse
+    {
+        public byte[] InvoicePdfData { get; set; }
+    }
+}

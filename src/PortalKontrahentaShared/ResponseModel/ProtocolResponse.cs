@@ -1,0 +1,7 @@
+namespace PortalKontrahentaShared.ResponseModel
+{
+    public class ProtocolResponse
+    {
+        public byte[] ProtocolPdfData { get; set; }
+    }
+}

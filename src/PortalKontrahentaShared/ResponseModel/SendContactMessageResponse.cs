@@ -1,0 +1,7 @@
+namespace PortalKontrahentaShared.ResponseModel
+{
+    public class SendContactMessageResponse
+    {
+        public bool Success { get; set; }
+    }
+}

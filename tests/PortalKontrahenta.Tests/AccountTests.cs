@@ -1,4 +1,5 @@
 using System;
+using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Bunit;
@@ -131,6 +132,31 @@ namespace PortalKontrahenta.Tests
             await DisposeComponentsAsync();
             app = Open(link);
             app.WaitForAssertion(() => Assert.Contains("nieprawidłowy albo został już użyty", app.Find(".alert-warning").TextContent));
+        }
+
+        [Fact]
+        public async Task UnreachablePortalIsReportedOnLoginAndPasswordReset()
+        {
+            Services.AddScoped(sp => new HttpClient(new SocketsHttpHandler { ConnectCallback = (_, _) => throw new HttpRequestException("brak połączenia") })
+            {
+                BaseAddress = new Uri("http://localhost/")
+            });
+            const string unavailable = "Portal aktualnie niedostępny, prosimy spróbować później.";
+
+            var app = Open("login");
+            app.WaitForElement("#inputEmail").Change(InvoiceUser);
+            app.Find("#inputPassword").Change(InvoiceUserPassword);
+            app.Find("form").Submit();
+            app.WaitForAssertion(() => Assert.Equal(unavailable, app.Find(".alert-warning").TextContent.Trim()));
+
+            app.Find("a.small").Click();
+            app.WaitForElement("#inputEmail").Change(PlainUser);
+            app.Find("form").Submit();
+            app.WaitForAssertion(() => Assert.Equal(unavailable, app.Find(".alert-warning").TextContent.Trim()));
+
+            await DisposeComponentsAsync();
+            app = Open("login/0123456789abcdef0123456789abcdef");
+            app.WaitForAssertion(() => Assert.Equal(unavailable, app.Find(".alert-warning").TextContent.Trim()));
         }
     }
 }

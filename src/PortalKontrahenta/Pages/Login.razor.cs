@@ -69,7 +69,6 @@ namespace PortalKontrahenta.Pages
             catch (Exception ex)
             {
                 LoginErrorMessage = $"Portal aktualnie niedostępny, prosimy spróbować później.";
-                throw;
             }
             finally
             {
@@ -114,8 +113,7 @@ namespace PortalKontrahenta.Pages
             }
             catch (Exception ex)
             {
-                LoginErrorMessage = $"Portal aktualnie niedostępny, prosimy spróbować później.";
-                throw;
+                PasswordResetErrorMessage = $"Portal aktualnie niedostępny, prosimy spróbować później.";
             }
             finally
             {
@@ -170,8 +168,7 @@ namespace PortalKontrahenta.Pages
                 }
                 catch (Exception ex)
                 {
-                    LoginErrorMessage = $"Portal aktualnie niedostępny, prosimy spróbować później.";
-                    throw;
+                    PasswordResetErrorMessage = $"Portal aktualnie niedostępny, prosimy spróbować później.";
                 }
                 finally
                 {

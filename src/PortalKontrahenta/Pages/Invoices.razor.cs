@@ -166,7 +166,7 @@ namespace PortalKontrahenta.Pages
                 columnsBuilder.OpenComponent<DxDataGridColumn>(44);
                 columnsBuilder.AddAttribute(45, "Field", "InvoiceId");
                 columnsBuilder.AddAttribute(46, "Caption", "Pobierz");
-                columnsBuilder.AddAttribute(47, "AllowFilter", (bool?)false);
+                columnsBuilder.AddAttribute(47, "AllowFilter", false);
                 columnsBuilder.AddAttribute(48, "AllowGroup", false);
                 columnsBuilder.AddAttribute(49, "Width", "108px");
                 columnsBuilder.AddAttribute(50, "TextAlignment", DataGridTextAlign.Right);

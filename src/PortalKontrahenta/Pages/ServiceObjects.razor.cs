@@ -67,7 +67,7 @@ namespace PortalKontrahenta.Pages
 
                 if (string.IsNullOrWhiteSpace(result.Message) && result.EKESPdfData != null)
                 {
-                    await JSRuntime.InvokeVoidAsync("saveAsFile", $"{ServiceObject.ObjectName}_{"EKES"}.pdf", result.EKESPdfData);
+                    await JSRuntime.InvokeVoidAsync("saveAsFile", $"{ServiceObject.ObjectName}_EKES.pdf", result.EKESPdfData);
                 }
                 else
                 {
